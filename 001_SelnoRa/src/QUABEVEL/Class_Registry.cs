@@ -382,9 +382,9 @@ namespace QUABEVEL {
         /// <param name="SubKey">[輸入] 登錄碼名稱。</param>
         /// <param name="KeyValue">[輸出] 登錄碼的值。</param>
         public static bool ReadCurrentUserReg(string RegPath, string SubKey, ref string KeyValue) {
-            // The hive under HKEY_USERS named by API.MachineID must be loaded. Otherwise
+            // The hive under HKEY_USERS named by API.CurrentUserSID must be loaded. Otherwise
             // OpenSubKey returns null and this returns false, leaving KeyValue untouched.
-            RegistryKey AccessUserKey = Microsoft.Win32.Registry.Users.OpenSubKey(API.MachineID + @"\" + RegPath, false);
+            RegistryKey AccessUserKey = Microsoft.Win32.Registry.Users.OpenSubKey(API.CurrentUserSID + @"\" + RegPath, false);
             if (AccessUserKey == null) return false;
 
             // A missing value sets KeyValue to null but still returns true. A non-string value
