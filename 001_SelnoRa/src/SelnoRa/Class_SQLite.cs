@@ -28,9 +28,9 @@ namespace SelnoRa
 
                         SQLiteComm = SQLiteCon.CreateCommand();
                         SQLiteComm.CommandText = "SELECT * FROM Advance";
-                        // A nonzero count from this first run ends the read with the list still
-                        // empty.
-                        if (SQLiteComm.ExecuteNonQuery() != 0)
+                        // A SELECT changes no rows: this first run gives 0, or -1 as
+                        // System.Data.SQLite answers, and the read goes on.
+                        if (SQLiteComm.ExecuteNonQuery() > 0)
                         {
                             return _Result;
                         }
