@@ -50,7 +50,7 @@ namespace SelnoRa.Tests
         }
 
         [Fact]
-        public void LoggedOnUserIsFoundAndWaitedFor()
+        public async Task LoggedOnUserIsFoundAndWaitedFor()
         {
             foreach (string Other in new[] { ".DEFAULT", "S-1-5-18", "S-1-5-21-1-1-1-500_Classes" })
                 Registry.Users.CreateSubKey(Other).Close();
@@ -60,9 +60,10 @@ namespace SelnoRa.Tests
             Registry.Users.DeleteSubKeyTree(Machine.SID);
             Assert.Equal("", API.CurrentUserSID);
             Task Login = API.WaitForLogin();
-            Assert.False(Login.Wait(2500));
+            await Task.Delay(2500);
+            Assert.False(Login.IsCompleted);
             Registry.Users.CreateSubKey(Machine.SID).Close();
-            Assert.True(Login.Wait(2500));
+            Assert.Same(Login, await Task.WhenAny(Login, Task.Delay(2500)));
         }
     }
 }
