@@ -60,10 +60,9 @@ namespace ServiceControl
                     Console.WriteLine("# ServiceName : " + ServiceName);
                     bool ServiceExist = false;          //服務是否已安裝
                     ServiceController[] names = ServiceController.GetServices();
-                    // The existence test checks whether the argument contains any installed
-                    // service's display name, not equality with the service name; a display name
-                    // that is a substring of the argument also counts as a match.
-                    if (names.Any(x => ServiceName.Contains(x.DisplayName))) ServiceExist = true;
+                    // A service is installed when its service name equals the argument, case
+                    // ignored as Windows does.
+                    if (names.Any(x => ServiceName.Equals(x.ServiceName, StringComparison.OrdinalIgnoreCase))) ServiceExist = true;
 
                     // The executable is resolved relative to the process working folder, not
                     // CurrentWorkPath, so the tool must run from the folder holding the service
@@ -119,7 +118,7 @@ namespace ServiceControl
 
                 Console.Write("# 偵測 Service 是否安裝 : ");
                 ServiceController[] names = ServiceController.GetServices();
-                if (names.Any(x => ServiceName.Contains(x.DisplayName)))
+                if (names.Any(x => ServiceName.Equals(x.ServiceName, StringComparison.OrdinalIgnoreCase)))
                 {
                     Console.WriteLine("Service 安裝成功.");
 
@@ -178,7 +177,7 @@ namespace ServiceControl
                 //檢查是否有移除
                 Console.Write("# 偵測 Service 是否移除 : ");
                 ServiceController[] names = ServiceController.GetServices();
-                if (!names.Any(x => ServiceName.Contains(x.DisplayName))) //不含有
+                if (!names.Any(x => ServiceName.Equals(x.ServiceName, StringComparison.OrdinalIgnoreCase))) //不含有
                 {
                     Console.WriteLine("Service 移除成功.");
                     Thread.Sleep(1000);

@@ -2,7 +2,8 @@
 // of the form "SELECT <properties or *> FROM <class>" are answered from a plain repository file,
 // named by the environment variable WMI_REPOSITORY (default: wmi.txt beside the program): a line
 // with a class name starts an instance of that class, and the "Property = Value" lines after it
-// fill it. A class the repository lacks, or a query of another form, raises ManagementException.
+// fill it; one with nothing after "=" is null, as WMI gives a property with no value. A class the
+// repository lacks, or a query of another form, raises ManagementException.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -71,8 +72,9 @@ namespace System.Management
                 else if (InClass)
                 {
                     string Name = Line.Substring(0, Equal).Trim();
+                    string Value = Line.Substring(Equal + 1).Trim();
                     if (Selected.Contains("*") || Selected.Contains(Name, StringComparer.OrdinalIgnoreCase))
-                        Instances.Last().Properties.Values[Name] = Line.Substring(Equal + 1).Trim();
+                        Instances.Last().Properties.Values[Name] = Value.Length == 0 ? null : Value;
                 }
             }
             if (!ClassFound) throw new ManagementException("Invalid class");

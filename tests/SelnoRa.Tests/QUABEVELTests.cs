@@ -50,6 +50,22 @@ namespace SelnoRa.Tests
         }
 
         [Fact]
+        public void WmiInstancesWithANullPropertyAreSkipped()
+        {
+            string Repository = Environment.GetEnvironmentVariable("WMI_REPOSITORY");
+            File.WriteAllText(Folder + "/drives.txt", "Win32_DiskDrive\nModel =\nDeviceID = A\n\nWin32_DiskDrive\nModel = PELRAVEL RAMDrive\nDeviceID = R\n");
+            Environment.SetEnvironmentVariable("WMI_REPOSITORY", Folder + "/drives.txt");
+            try
+            {
+                Assert.Equal("R", Class_WMI.GetSearchWMIValue("Win32_DiskDrive", "Model", "PELRAVEL RAMDrive", "DeviceID"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("WMI_REPOSITORY", Repository);
+            }
+        }
+
+        [Fact]
         public async Task LoggedOnUserIsFoundAndWaitedFor()
         {
             foreach (string Other in new[] { ".DEFAULT", "S-1-5-18", "S-1-5-21-1-1-1-500_Classes" })

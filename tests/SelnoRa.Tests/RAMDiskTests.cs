@@ -62,6 +62,29 @@ namespace SelnoRa.Tests
         }
 
         [Fact]
+        public void BackupNowKeepsTheImageAndReportsAFailedSave()
+        {
+            string Image = Folder + "/C/RAMDiskImage.img", NotAProgram = Folder + "/C/NotAProgram.exe";
+            RegistryKey Key = Registry.LocalMachine.OpenSubKey(Processing, true);
+            object ProgramPath = Key.GetValue("ProgramPath");
+            File.WriteAllText(Image, "last image");
+            File.WriteAllText(NotAProgram, "not a program");
+            try
+            {
+                Key.SetValue("ProgramPath", Folder + "/C/Missing.exe");
+                Assert.Equal("0001", Class_RAMDisk.BackupNow());
+                Assert.Equal("last image", File.ReadAllText(Image));
+
+                Key.SetValue("ProgramPath", NotAProgram);
+                Assert.Equal("0002", Class_RAMDisk.BackupNow());
+            }
+            finally
+            {
+                Key.SetValue("ProgramPath", ProgramPath);
+            }
+        }
+
+        [Fact]
         public void AdvanceEntriesAreCopiedOntoTheDrive()
         {
             string Drive = Machine.NewFolder("advance");
@@ -88,7 +111,7 @@ namespace SelnoRa.Tests
             string Repository = Environment.GetEnvironmentVariable("WMI_REPOSITORY");
             try
             {
-                foreach (var Case in new[] { ("6.1.7601", "Temporary Internet Files"), ("10.0.19045", "INetCache"), ("5.1.2600", "Temporary Internet Files") })
+                foreach (var Case in new[] { ("6.1.7601", "Temporary Internet Files"), ("10.0.19045", "INetCache"), ("5.1.2600", "Temporary Internet Files"), ("", "Temporary Internet Files") })
                 {
                     File.WriteAllText(Folder + "/wmi.txt", "Win32_OperatingSystem\nVersion = " + Case.Item1 + "\n");
                     Environment.SetEnvironmentVariable("WMI_REPOSITORY", Folder + "/wmi.txt");

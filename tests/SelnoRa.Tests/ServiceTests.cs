@@ -63,6 +63,8 @@ namespace SelnoRa.Tests
             string Folder = Machine.NewFolder("uninstall");
             ServiceControl(Folder, "install SelnoRa autostart");
             Assert.True(Machine.Eventually(() => Machine.RegistryValue(Folder, UserShellFolders, "Cache") == Folder + @"/R\Cache-IE"));
+            // An unrelated service whose display name is part of this one's name.
+            File.WriteAllText(Folder + "/services/Sel.service", "DisplayName=Sel\n");
 
             Assert.Contains("Service 移除成功.", ServiceControl(Folder, "uninstall SelnoRa"));
             Assert.False(File.Exists(Folder + "/services/SelnoRa.service"));

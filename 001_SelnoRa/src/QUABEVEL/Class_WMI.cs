@@ -20,9 +20,8 @@ namespace QUABEVEL {
                 value = new string[searcher.Get().Count];
 
                 foreach (ManagementObject queryObj in searcher.Get()) {
-                    // Only ManagementException is caught. A null property makes ToString throw
-                    // NullReferenceException to the caller.
-                    value[i] = queryObj[KeyName].ToString();
+                    // A null property gives a null entry, which callers test for.
+                    value[i] = queryObj[KeyName]?.ToString();
                     i++;
                 }
             } catch (ManagementException e) {
@@ -45,9 +44,10 @@ namespace QUABEVEL {
                 ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM " + ClassName);
 
                 foreach (ManagementObject queryObj in searcher.Get()) {
-                    // The comparison is exact and case-sensitive. A match whose searched property
-                    // is null is skipped and the scan continues.
-                    if (Match_KeyValue.Equals(queryObj[Match_KeyName].ToString())) {
+                    // The comparison is exact and case-sensitive. An instance whose match property
+                    // is null, or a match whose searched property is null, is skipped and the scan
+                    // continues.
+                    if (Match_KeyValue.Equals(queryObj[Match_KeyName]?.ToString())) {
                         if (queryObj[Search_KeyName] != null) return queryObj[Search_KeyName].ToString();
                     }
                 }

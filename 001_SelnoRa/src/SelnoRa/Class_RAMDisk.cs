@@ -744,9 +744,9 @@ namespace SelnoRa
                 // 刪除目前備份的Image檔案
                 try
                 {
-                    // The old image is deleted first. A failure here is logged, and the backup
-                    // still goes ahead.
-                    if (File.Exists(ImageFile_FullPath))
+                    // The old image is deleted first, only when the save program is there to
+                    // write a new one. A failure here is logged, and the backup still goes ahead.
+                    if (File.Exists(ImageFile_FullPath) && Class_FileIO.FileExist(GetRAMDisk_ProgramPath()))
                         File.Delete(ImageFile_FullPath);
                 }
                 catch (Exception ex)
@@ -776,7 +776,7 @@ namespace SelnoRa
                     Class_Registry.SetExternKeyValue(Reg_RAMDisk_Processing, "IntervalBackupActive", 0, RegistryValueKind.DWord);
 
                     // 這邊要執行一次「還原」並記錄Log
-                    Class_CallExternal.Process_ExecuteInfo_CMD(ProgramPath, "saveimage", true, true);
+                    Boolean Saved = Class_CallExternal.Process_ExecuteInfo_CMD(ProgramPath, "saveimage", true, true);
 
                     // 關程式
                     Stop_RAMDriveService();
@@ -791,13 +791,13 @@ namespace SelnoRa
                     if (Interval_Enabled == 1)
                         Class_CallExternal.Process_ExecuteInfo_CMD(ProgramPath, "saveimage", true, false);
 
-                    // 沒有說明則代表執行成功
-                    return "0000";
+                    // The settings are restored either way; "0002" reports that the save program
+                    // could not be run.
+                    return Saved ? "0000" : "0002";
                 }
                 else
                 {
-                    // The save program is missing, so nothing was stopped or changed. The old
-                    // image may already have been deleted above.
+                    // The save program is missing, so nothing was stopped, changed or deleted.
                     return "0001";
                 }
             }
