@@ -52,7 +52,10 @@ namespace SelnoRa.Tests
                 Assert.Equal(1, Registry.LocalMachine.OpenSubKey(Parameters).GetValue("LoadImage"));
                 Assert.Equal(1, Registry.LocalMachine.OpenSubKey(Parameters).GetValue("SaveImage"));
                 Assert.Equal(1, Registry.LocalMachine.OpenSubKey(Processing).GetValue("IntervalBackupActive"));
-                Assert.True(Machine.Eventually(() => ZipFile.OpenRead(Image).Entries.Any(x => x.FullName == "image.txt")));
+                Assert.True(Machine.Eventually(() =>
+                {
+                    using (ZipArchive Zip = ZipFile.OpenRead(Image)) return Zip.Entries.Any(x => x.FullName == "image.txt");
+                }));
             }
             finally
             {
@@ -67,6 +70,8 @@ namespace SelnoRa.Tests
             string Image = Folder + "/C/RAMDiskImage.img", NotAProgram = Folder + "/C/NotAProgram.exe";
             RegistryKey Key = Registry.LocalMachine.OpenSubKey(Processing, true);
             object ProgramPath = Key.GetValue("ProgramPath");
+            // An image program still saving from another test would replace the image.
+            Class_CallExternal.Process_Kill("RAMDiskImage");
             File.WriteAllText(Image, "last image");
             File.WriteAllText(NotAProgram, "not a program");
             try

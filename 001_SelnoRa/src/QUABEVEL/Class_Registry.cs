@@ -388,10 +388,12 @@ namespace QUABEVEL {
             if (AccessUserKey == null) return false;
 
             // A missing value sets KeyValue to null but still returns true. A non-string value
-            // throws InvalidCastException to the caller, and in that case the key is left open.
-            KeyValue = (string)AccessUserKey.GetValue(SubKey);
-
-            AccessUserKey.Close();
+            // throws InvalidCastException to the caller, after the key is closed.
+            try {
+                KeyValue = (string)AccessUserKey.GetValue(SubKey);
+            } finally {
+                AccessUserKey.Close();
+            }
             return true;
         }
     }

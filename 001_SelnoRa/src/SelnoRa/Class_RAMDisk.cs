@@ -479,7 +479,7 @@ namespace SelnoRa
                         else if ("Folder".Equals(item.UsingType))
                         {
                             // 資料夾
-                            FullPath_Parent = item.FullPath.Replace(item.Name, "");
+                            FullPath_Parent = item.FullPath.Remove(item.FullPath.LastIndexOf(item.Name));
                             tempFile2 = "";
 
                             // ParseAllPath returns files only, so subfolders with no files are not
@@ -491,9 +491,9 @@ namespace SelnoRa
                                 // Maps a source file onto the drive while keeping the selected
                                 // folder's name, e.g. FullPath "D:\Data\Game", Name "Game", file
                                 // "D:\Data\Game\a\b.txt" → parent "D:\Data\", target
-                                // "R:\Game\a\b.txt". Replace acts on every occurrence, both here
-                                // and when the parent is derived.
-                                tempFile2 = tempFile1.Replace(FullPath_Parent, DiskLetter + @"\");
+                                // "R:\Game\a\b.txt". Only the leading parent is replaced, and the
+                                // parent ends where the last occurrence of the name begins.
+                                tempFile2 = DiskLetter + @"\" + tempFile1.Substring(FullPath_Parent.Length);
 
                                 // Each target's parent directory is created on demand, because the
                                 // list contains only files.
@@ -854,8 +854,9 @@ namespace SelnoRa
                     // 其他:  為可用狀態 或 停止狀態 或 關閉後等下次開機啟動或按「移除」功能
                     strMessage = strMessage.Replace("\r\r\n", "|");
                     // Contains on a string[] matches whole lines only, so each marker must be an
-                    // entire output line. The checks run in order, so a WaitRestart line wins even
-                    // if "Device_ProblemCode : 0" is also present.
+                    // entire output line; only the DevNodeStatus check below looks inside each line.
+                    // The checks run in order, so a WaitRestart line wins even if
+                    // "Device_ProblemCode : 0" is also present.
                     String[] strLine = strMessage.Split('|');
 
                     // 重啟狀態
@@ -871,7 +872,7 @@ namespace SelnoRa
                         return Enum_Status.Stoped;
 
                     // 其他狀態
-                    if ((!strLine.Contains("DevNodeStatus :")) &&
+                    if ((!strLine.Any(x => x.Contains("DevNodeStatus :"))) &&
                         (!strLine.Contains("Device_DevNodeStatus : 25174283")))
                         return Enum_Status.Stoped;
 

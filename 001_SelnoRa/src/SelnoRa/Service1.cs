@@ -85,9 +85,9 @@ namespace SelnoRa
                         if (!Class_RAMDisk.SetOption(true, flags).Equals("0000"))
                             Class_Log.Print($"# After reboot SetOption() : {flags.ToString()} >> Error.");
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
+                        Class_Log.Print("# After reboot SetOption() >> Error.", ex);
                     }
 
                     bool_restoreonboot = Class_Registry.GetKeyBoolValue("", "RestoreOnBoot");
