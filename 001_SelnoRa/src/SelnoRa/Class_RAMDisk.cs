@@ -741,12 +741,14 @@ namespace SelnoRa
 
                 Class_Log.Print("# BackupNow() - ImageFile_FullPath : " + ImageFile_FullPath);
 
+                String ProgramPath = Class_Registry.GetExternKeyValue_String(Reg_RAMDisk_Processing, "ProgramPath");
+
                 // 刪除目前備份的Image檔案
                 try
                 {
                     // The old image is deleted first, only when the save program is there to
                     // write a new one. A failure here is logged, and the backup still goes ahead.
-                    if (File.Exists(ImageFile_FullPath) && Class_FileIO.FileExist(GetRAMDisk_ProgramPath()))
+                    if (File.Exists(ImageFile_FullPath) && Class_FileIO.FileExist(ProgramPath))
                         File.Delete(ImageFile_FullPath);
                 }
                 catch (Exception ex)
@@ -756,7 +758,6 @@ namespace SelnoRa
 
                 // SaveImage and IntervalBackupActive are saved here and written back after the
                 // manual save, so BackupNow leaves the user's settings unchanged.
-                String ProgramPath = Class_Registry.GetExternKeyValue_String(Reg_RAMDisk_Processing, "ProgramPath");
                 Int32 AutoBackup_Enabled = Class_Registry.GetExternKeyValue_DWord(Reg_RAMDisk_Parameters, "SaveImage");
                 Int32 Interval_Enabled = Class_Registry.GetExternKeyValue_DWord(Reg_RAMDisk_Processing, "IntervalBackupActive");
 
