@@ -306,16 +306,13 @@ namespace SelnoRa
                         String FirefoxTempPath = CurrentUserPath + @"AppData\Roaming\Mozilla\Firefox\";
                         String FirefoxUserPath = "";
                         List<String> Lines = null;
-                        String strLine;
                         List<String> listNewLines;
 
                         // 判斷 profiles.ini
                         if (Class_FileIO.ReadFile(FirefoxTempPath + "profiles.ini", out Lines))
                         {
-                            foreach (String element in Lines)
+                            foreach (String strLine in Lines)
                             {
-                                strLine = element;
-
                                 // Only the first "Path=Profiles/..." line is used, so only that
                                 // profile is changed. "Path=Profiles/abc.default" gives
                                 // "Profiles\abc.default\".
@@ -335,10 +332,8 @@ namespace SelnoRa
 
                             if (Class_FileIO.ReadFile(FirefoxTempPath, out Lines))
                             {
-                                foreach (String element in Lines)
+                                foreach (String strLine in Lines)
                                 {
-                                    strLine = element;
-
                                     // Both cache preferences are always removed first. With
                                     // Firefox deselected, the rewritten prefs.js therefore has no
                                     // override.
@@ -427,21 +422,18 @@ namespace SelnoRa
             String[] files = Directory.GetFiles(FullPath);
 
             // 迴圈處理 遞迴func
-            String tempFileFullName;
             // Depth-first: files of subfolders come before this folder's own files. Any exception,
             // e.g. access denied, goes up to the caller.
             foreach (String dir in dirs)
             {
-                tempFileFullName = dir;
-                foreach (string item in ParseAllPath(tempFileFullName))
+                foreach (string item in ParseAllPath(dir))
                     result.Add(item);
             }
 
             // 迴圈處理 檔案
             foreach (String file in files)
             {
-                tempFileFullName = file;
-                result.Add(tempFileFullName);
+                result.Add(file);
             }
 
             return result;
@@ -684,7 +676,7 @@ namespace SelnoRa
         {
             get
             {
-                return (Class_Registry.GetExternKeyValue_DWord(Reg_RAMDisk_Parameters, "LoadImage") == 1) ? true : false;
+                return Class_Registry.GetExternKeyValue_DWord(Reg_RAMDisk_Parameters, "LoadImage") == 1;
             }
         }
 
@@ -697,8 +689,8 @@ namespace SelnoRa
             {
                 // The single & evaluates both registry reads. Auto backup counts as on only when
                 // both LoadImage and SaveImage are 1.
-                return ((Class_Registry.GetExternKeyValue_DWord(Reg_RAMDisk_Parameters, "LoadImage") == 1) &
-                        (Class_Registry.GetExternKeyValue_DWord(Reg_RAMDisk_Parameters, "SaveImage") == 1)) ? true : false;
+                return (Class_Registry.GetExternKeyValue_DWord(Reg_RAMDisk_Parameters, "LoadImage") == 1) &
+                       (Class_Registry.GetExternKeyValue_DWord(Reg_RAMDisk_Parameters, "SaveImage") == 1);
             }
         }
 
