@@ -453,7 +453,7 @@ namespace SelnoRa
             try
             {
                 String FullPath_Parent;
-                String tempFile2;
+                String TargetFile;
 
                 foreach (Struct_AdvanceCacheData item in Class_SQLite.ReadSQliteData_AdvanceDB())
                 {
@@ -472,27 +472,26 @@ namespace SelnoRa
                         {
                             // 資料夾
                             FullPath_Parent = item.FullPath.Remove(item.FullPath.LastIndexOf(item.Name));
-                            tempFile2 = "";
 
                             // ParseAllPath returns files only, so subfolders with no files are not
                             // recreated on the drive.
-                            List<String> DirsAndFiles = ParseAllPath(item.FullPath);
+                            List<String> AllFiles = ParseAllPath(item.FullPath);
 
-                            foreach (String tempFile1 in DirsAndFiles)
+                            foreach (String SourceFile in AllFiles)
                             {
                                 // Maps a source file onto the drive while keeping the selected
                                 // folder's name, e.g. FullPath "D:\Data\Game", Name "Game", file
                                 // "D:\Data\Game\a\b.txt" → parent "D:\Data\", target
                                 // "R:\Game\a\b.txt". Only the leading parent is replaced, and the
                                 // parent ends where the last occurrence of the name begins.
-                                tempFile2 = DiskLetter + @"\" + tempFile1.Substring(FullPath_Parent.Length);
+                                TargetFile = DiskLetter + @"\" + SourceFile.Substring(FullPath_Parent.Length);
 
                                 // Each target's parent directory is created on demand, because the
                                 // list contains only files.
-                                if (!Directory.GetParent(tempFile2).Exists)
-                                    Directory.GetParent(tempFile2).Create();
+                                if (!Directory.GetParent(TargetFile).Exists)
+                                    Directory.GetParent(TargetFile).Create();
 
-                                File.Copy(tempFile1, tempFile2, true);
+                                File.Copy(SourceFile, TargetFile, true);
                             }
                         }
                     }
@@ -645,7 +644,7 @@ namespace SelnoRa
                 if (Class_Registry.GetExternKeyValue_DWord(Reg_RAMDisk_Parameters, "SaveImage") == 1)
                 {
                     // 取得「RAMDisk」的程式路徑
-                    String UpDateProgram = Class_Registry.GetExternKeyValue_String(Reg_RAMDisk_Processing, "ProgramPath");
+                    String ProgramPath = Class_Registry.GetExternKeyValue_String(Reg_RAMDisk_Processing, "ProgramPath");
 
                     // 關服務
                     Stop_RAMDriveService();
@@ -655,7 +654,7 @@ namespace SelnoRa
 
                     // The service is stopped and saveimage rerun so the image is written to the
                     // new path.
-                    if (Class_CallExternal.Process_ExecuteInfo_CMD(UpDateProgram, "saveimage", true, false))
+                    if (Class_CallExternal.Process_ExecuteInfo_CMD(ProgramPath, "saveimage", true, false))
                         return "0000";
                     else
                         return "0002";
