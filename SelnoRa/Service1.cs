@@ -64,19 +64,19 @@ namespace SelnoRa
 
                         if (Class_Registry.GetKeyBoolValue("", "Cache_IE") == true)
                         {
-                            flags ++;
+                            flags += (int)Enum_BrowserName.IE;
                         }
 
                         if (Class_Registry.GetKeyBoolValue("", "Cache_Chrome") == true)
                         {
-                            flags += 2;
+                            flags += (int)Enum_BrowserName.Chrome;
                             if (!Directory.Exists(strCachePath + @"\Cache-Chrome\"))
                                 Directory.CreateDirectory(strCachePath + @"\Cache-Chrome\");
                         }
 
                         if (Class_Registry.GetKeyBoolValue("", "Cache_Firefox") == true)
                         {
-                            flags += 4;
+                            flags += (int)Enum_BrowserName.Firefox;
                             if (!Directory.Exists(strCachePath + @"\Cache-Firefox\"))
                                 Directory.CreateDirectory(strCachePath + @"\Cache-Firefox\");
                         }
