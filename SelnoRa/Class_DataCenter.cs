@@ -6,11 +6,11 @@ namespace SelnoRa
 {
     class Class_DataCenter
     {
+        public Class_DataCenter() { }
+
         /// <summary>
         /// Read by Class_Log; false stops all logging regardless of the marker file.
         /// </summary>
-        public Class_DataCenter() { }
-
         internal static bool ServiceStatus = true;
         internal static string Key = "YOUR_KEY_HERE";
         internal static string CurrentWorkPath = AppDomain.CurrentDomain.BaseDirectory;
