@@ -29,7 +29,7 @@ namespace SelnoRa
             ManagementObjectSearcher searcher = new ManagementObjectSearcher(winQuery);
             foreach (ManagementObject item in searcher.Get())
             {
-                if ((string)item.Properties["Manufacturer"].Value == null) return "";
+                if (item.Properties["Manufacturer"].Value == null) return "";
                 return (string)item.Properties["Manufacturer"].Value;
             }
             return "";
